@@ -380,6 +380,9 @@ namespace Talrano.Genotype
             this.report = report;
             this.len_sample = report.NumberOfSamples;
             this.len_snp = report.NumberOfSNPs;
+            this.used_sample = new bool[len_sample];
+            this.ref_sample = new string[len_sample];
+            this.used_snp = new bool[len_snp];
             this.chipname = chipname_;
             this.pversion = new RunTalranoHelper.TalranoVersion.GT();
         }
