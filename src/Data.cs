@@ -15,12 +15,21 @@ namespace Talrano.Genotype
         /// </summary>
         internal static void Fmt(MappedDataTable samples, MappedDataTable rows, IRequest request, IFmtSource[] fmts)
         {
+            // The sample columns and a line per enabled sample are the same in every header.
             Column[] columns = request.GetSampleColumns();
             int sampleCount = 0;
             int rowCount = 0;
+            StringWriter sampleLines = new StringWriter();
+            sampleLines.Write("#samplecolumns");
+            foreach (Column column in columns) sampleLines.Write("\t" + column.Name);
+            sampleLines.WriteLine();
             for (int i = 0; i < samples.len_sample; i++)
             {
-                if (samples.SampleEnabled(i)) sampleCount++;
+                if (!samples.SampleEnabled(i)) continue;
+                sampleCount++;
+                sampleLines.Write("#sample");
+                foreach (Column column in columns) sampleLines.Write("\t" + (column.Value(i) ?? "?"));
+                sampleLines.WriteLine();
             }
             for (int k = 0; k < rows.len_row; k++)
             {
@@ -42,17 +51,7 @@ namespace Talrano.Genotype
                     }
                     writer.WriteLine("#rows\t" + sampleCount);
                     writer.WriteLine("#columns\t" + rowCount * fmt.NumberOfDataColumns);
-
-                    writer.Write("#samplecolumns");
-                    foreach (Column column in columns) writer.Write("\t" + column.Name);
-                    writer.WriteLine();
-                    for (int i = 0; i < samples.len_sample; i++)
-                    {
-                        if (!samples.SampleEnabled(i)) continue;
-                        writer.Write("#sample");
-                        foreach (Column column in columns) writer.Write("\t" + (column.Value(i) ?? "?"));
-                        writer.WriteLine();
-                    }
+                    writer.Write(sampleLines.ToString());
 
                     // A file of one column labels a value by its SNP; of several, by SNP and column.
                     string[] valueColumns = fmt.GetColumns();
