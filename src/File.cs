@@ -194,9 +194,8 @@ namespace Talrano.Genotype
                                 continue;
                             }
 
-                            // Samples are passed first and SNPs second, which matches the loop
-                            // variables here.
-                            GCReportElement gcele = report.GetElementForSNPAndSample(j, k);
+                            // The SNP index k is passed first and the sample index j second.
+                            GCReportElement gcele = report.GetElementForSNPAndSample(k, j);
 
                             for (int i = 0; i < requestedFiles.Length; i++)
                             {

@@ -52,7 +52,7 @@ namespace Illumina.GenomeStudio.Reports
         };
 
         /// <summary>Theta and R as the Full Data Table holds them; the raw pair from X Raw and Y Raw.</summary>
-        public GCReportElement GetElementForSNPAndSample(int sample, int snp)
+        public GCReportElement GetElementForSNPAndSample(int snp, int sample)
         {
             float x = Number(sample, snp, "X Raw"), y = Number(sample, snp, "Y Raw");
             return new GCReportElement

@@ -28,7 +28,7 @@ namespace Illumina.GenomeStudio.Reports
         bool SampleIncluded(int sample);
         bool SNPIncluded(int snp);
         LocusReportData GetSNPData(int snp);
-        GCReportElement GetElementForSNPAndSample(int sample, int snp);
+        GCReportElement GetElementForSNPAndSample(int snp, int sample);
         IDictionary<string, StudioTable> GetTableInformation();
         ISNPTable GetSNPTableInformation();
         void UpdateProgressMessage(string message);
