@@ -54,17 +54,17 @@ namespace Illumina.GenomeStudio.Reports
         /// <summary>Theta and R as the Full Data Table holds them; the raw pair from X Raw and Y Raw.</summary>
         public GCReportElement GetElementForSNPAndSample(int snp, int sample)
         {
-            float x = Number(sample, snp, "X Raw"), y = Number(sample, snp, "Y Raw");
+            float x = Number(snp, sample, "X Raw"), y = Number(snp, sample, "Y Raw");
             return new GCReportElement
             {
-                Theta = Number(sample, snp, "Theta"),
-                R = Number(sample, snp, "R"),
+                Theta = Number(snp, sample, "Theta"),
+                R = Number(snp, sample, "R"),
                 Theta_Raw = (float)(2 / Math.PI * Math.Atan2(y, x)),
                 R_Raw = x + y
             };
         }
 
-        float Number(int sample, int snp, string sub)
+        float Number(int snp, int sample, string sub)
         {
             object value = data.SubColumnValue(snp, sample, data.SubColumnIndex(sub));
             return value == null ? float.NaN : Convert.ToSingle(value, CultureInfo.InvariantCulture);
