@@ -159,7 +159,7 @@ namespace Talrano.Genotype
                             // exactly; otherwise GetField gives null and the lookup below throws.
                             // The dictionary holds each name once even when several files ask for
                             // it.
-                            usedfields[(string)requestedFiles[i][j]] = eletype.GetField((string)requestedFiles[i][j]);
+                            usedfields[requestedFiles[i][j]] = eletype.GetField(requestedFiles[i][j]);
                         }
 
                         // Path is the base path plus "_" + affix + ".txt", for example
@@ -279,7 +279,7 @@ namespace Talrano.Genotype
                         {
                             // Sub-column positions are looked up once per file column, so each
                             // cell read inside the loops is an index access.
-                            positions[j] = ns.SubColIndex(File.FDTName, (string)requestedFiles[i][j]);
+                            positions[j] = ns.SubColIndex(File.FDTName, requestedFiles[i][j]);
                         }
                         sub_subcolpos.Add(positions);
 

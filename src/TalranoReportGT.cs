@@ -131,7 +131,7 @@ namespace Talrano.Genotype
             }
             set
             {
-                requestedExportType = (string)value;
+                requestedExportType = value;
             }
         }
 
@@ -144,7 +144,7 @@ namespace Talrano.Genotype
             }
             set
             {
-                requestedSampleType = (string)value;
+                requestedSampleType = value;
             }
         }
 
@@ -157,7 +157,7 @@ namespace Talrano.Genotype
             }
             set
             {
-                requestedAnnotationType = (string)value;
+                requestedAnnotationType = value;
             }
         }
 
