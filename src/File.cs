@@ -149,8 +149,7 @@ namespace Talrano.Genotype
 
                     Dictionary<string, FieldInfo> usedfields = new Dictionary<string, FieldInfo>();
 
-                    GCReportElement ele = new GCReportElement();
-                    Type eletype = ele.GetType();
+                    Type eletype = typeof(GCReportElement);
                     for (int i = 0; i < requestedFiles.Length; i++)
                     {
                         for (int j = 0; j < requestedFiles[i].Length; j++)

@@ -83,7 +83,7 @@ namespace Talrano.Genotype
         public override void GenerateReport(IReportInformation reportData)
         {
             // The annotation name is checked first, before any output file is opened.
-            string filepath = Talrano.Genotype.Helpers.CleanFilepath(reportData.Filename);
+            string filepath = Helpers.CleanFilepath(reportData.Filename);
             // An unknown export type throws KeyNotFoundException. The converter keeps the grid to
             // known keys.
             FileGroup[] group = ExportOptions[requestedExportType];
