@@ -24,7 +24,7 @@ namespace Talrano.Genotype
 
     static class Constants
     {
-        // the floor that File.Notes reports; it must equal File.minCap
+        // the floor that FullData clamps to before log2 and that File.Notes reports
         internal const float minCap = .00000001f;
     }
 }

@@ -25,7 +25,7 @@ namespace Talrano.Genotype
         internal readonly static string SNPTName = "SNP Table";
 
         // lower bound applied to values before they are log2 transformed
-        readonly static float minCap = .00000001f;
+        readonly static float minCap = Constants.minCap;
 
         internal File(string affix, SSType sstype, params string[] columns)
             : this(affix, sstype, false, columns)
@@ -117,8 +117,6 @@ namespace Talrano.Genotype
             {
                 if (tech == NormalizationTechnique.FloorAboveZero)
                 {
-                    // The note formats Constants.minCap, while FullData clamps with this class's
-                    // own minCap, so both values must be changed together.
                     return new string[]{"data below zero has been trimmed to " + Constants.minCap.ToString("0.#########") + " and log2 transformed"};
                 }
                 else return null;
